@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using TMPro;
 
 /// <summary>
@@ -126,5 +127,15 @@ public class EndGameScreen : MonoBehaviour
         PlayerData.instance.ChangeTickets(ticketAmount);
         ticketText.text = $"+{ticketAmount}";
         ticketContainer.SetActive(true);
+    }
+
+    public void Continue()
+    {
+        SceneManager.LoadScene("BoosterHub");
+    }
+
+    public void Restart()
+    {
+        SceneManager.LoadScene("MainMenu");
     }
 }

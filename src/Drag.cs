@@ -158,6 +158,7 @@ public class Drag : MonoBehaviour
 
         if (grow)
         {
+            PlayManager.instance.hooveringCard = this;
             //sorting layer
             transform.localScale = localScale * 1.1f;
             foreach (SpriteRenderer renderer in sprites)

@@ -405,9 +405,9 @@ public class DeckManager : MonoBehaviour
                 return null;
             }
 
-            // One flag covers both piles, so a prey reshuffle also uses up the single pred
+            // Only a reshuffle of the player's pile spends the single ShuffleWhenOutOfCards
             // reshuffle.
-            _shuffled = true;
+            if (playerCard) _shuffled = true;
 
             cards.AddRange(discardedCards);
             // ShuffleCards reorders the same list object, so the caller's pile is the one

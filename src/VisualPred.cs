@@ -502,7 +502,7 @@ public class VisualPred : MonoBehaviour
             if (prey.GetRule(PreyRules.Indigestion25))
             {
                 int chance = UnityEngine.Random.Range(0, 101);
-                if (chance <= 20)
+                if (chance <= 25)
                 {
                     hasIndigestion = true;
                     break;

@@ -125,38 +125,39 @@ public static class Scenes
     }
 
     /// <summary>
-    /// Drag comes first so that a card has moved before its card script reads where it is.
+    /// A card with its Drag, card script, InspectorComponent, sprite, texts and speech balloon. Drag
+    /// comes first so that a card has moved before its card script reads where it is.
     /// </summary>
-    static GameObject CardBase(string name, out Drag drag, out GameObject canvas)
+    static T Card<T>(string name, out GameObject canvas, params string[] texts) where T : MonoBehaviour
     {
         GameObject card = Obj(name);
-        drag = card.AddComponent<Drag>();
+        Drag drag = card.AddComponent<Drag>();
         drag.sprites = new List<SpriteRenderer> { Image(card, "Card") };
         canvas = Obj("Canvas", card);
         drag.canvas = canvas.AddComponent<Canvas>();
         canvas.AddComponent<CanvasGroup>();
-        return card;
+        T script = card.AddComponent<T>();
+        Set(script, "drag", drag);
+        Set(card.AddComponent<InspectorComponent>(), script is VisualPred ? "visualPred" : "visualPrey", script);
+        Set(script, "spriteRenderer", drag.sprites[0]);
+        foreach (string field in texts)
+        {
+            Set(script, field, Text(field, canvas));
+        }
+        GameObject balloon = Obj("Balloon", canvas, 0, 3, false);
+        Set(script, "ballon", balloon);
+        Set(script, "balloonText", Text("BalloonText", balloon));
+        return script;
     }
     #endregion
 
     #region Prefabs
     static VisualPred BuildPredCard()
     {
-        GameObject card = CardBase("PredCard", out Drag drag, out GameObject canvas);
-        VisualPred pred = card.AddComponent<VisualPred>();
-        pred.drag = drag;
-        card.AddComponent<InspectorComponent>().visualPred = pred;
-        Set(pred, "spriteRenderer", drag.sprites[0]);
-        foreach (string field in new[] { "cardName", "cardLevelText", "description", "specialDescription", "cost", "capacity", "digestion", "message" })
-        {
-            Set(pred, field, Text(field, canvas));
-        }
+        VisualPred pred = Card<VisualPred>("PredCard", out GameObject canvas, "cardName", "cardLevelText", "description", "specialDescription", "cost", "capacity", "digestion", "message");
         GameObject capacityBackground = Obj("CapacityBackground", canvas);
         Set(pred, "capacityBackground", capacityBackground);
         Set(pred, "capacityImage", Obj("CapacityBar", capacityBackground).AddComponent<Image>());
-        GameObject balloon = Obj("Balloon", canvas, 0, 3, false);
-        Set(pred, "ballon", balloon);
-        Set(pred, "balloonText", Text("BalloonText", balloon));
         Set(pred, "bar", Obj("Bar", canvas));
         Set(pred, "digestionContainer", Obj("DigestionContainer", canvas));
         Set(pred, "darkness", Obj("Darkness", canvas));
@@ -174,21 +175,10 @@ public static class Scenes
 
     static VisualPrey BuildPreyCard()
     {
-        GameObject card = CardBase("PreyCard", out Drag drag, out GameObject canvas);
-        VisualPrey prey = card.AddComponent<VisualPrey>();
-        prey.drag = drag;
-        card.AddComponent<InspectorComponent>().visualPrey = prey;
-        Set(prey, "spriteRenderer", drag.sprites[0]);
-        foreach (string field in new[] { "cardName", "description", "hp", "points" })
-        {
-            Set(prey, field, Text(field, canvas));
-        }
-        GameObject slime = Obj("Slime", card, 0, 0, false);
+        VisualPrey prey = Card<VisualPrey>("PreyCard", out GameObject canvas, "cardName", "description", "hp", "points");
+        GameObject slime = Obj("Slime", prey.gameObject, 0, 0, false);
         Image(slime, "Slime");
         Set(prey, "slime", slime);
-        GameObject balloon = Obj("Balloon", canvas, 0, 3, false);
-        Set(prey, "ballon", balloon);
-        Set(prey, "balloonText", Text("BalloonText", balloon));
         return prey;
     }
 
@@ -234,6 +224,7 @@ public static class Scenes
         Set(hub, "sealedBoosters", Row(3, i =>
         {
             GameObject boosterObject = Obj("Booster" + i, sealedContainer, i * 10);
+            Image(boosterObject, "Booster");
             SealedBooster booster = boosterObject.AddComponent<SealedBooster>();
             Set(booster, "packName", Text("PackName", boosterObject));
             for (int c = 1; c <= 3; c++)

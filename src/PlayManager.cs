@@ -128,11 +128,11 @@ public class PlayManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The field is everything above the Field object's line; the hand lies below it.
+    /// The field is the Field object's line and everything above it; the hand lies below it.
     /// </summary>
     public bool GetFieldTarget(Transform card)
     {
-        return card.position.y > field.position.y;
+        return card.position.y >= field.position.y;
     }
     #endregion
 

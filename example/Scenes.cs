@@ -341,7 +341,7 @@ public static class Scenes
         {
             Set(endScreen, field, Text(field, visual));
         }
-        Set(endScreen, "victoryText", Text("VictoryText", visual, "Victory!"));
+        Set(endScreen, "victoryText", Text("VictoryText", visual, "Victory!", false));
         GameObject tickets = Obj("Tickets", visual, 0, 0, false);
         Set(endScreen, "ticketContainer", tickets);
         Set(endScreen, "ticketText", Text("TicketText", tickets));

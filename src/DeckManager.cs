@@ -248,14 +248,16 @@ public class DeckManager : MonoBehaviour
             }
 
             // Returned cards go to the end of the pile, so they are drawn only after the cards
-            // already waiting.
+            // already waiting. Drawing put them in the discard, so they leave it again.
             if(vp.GetPred() != null)
             {
                 predDeck.Add(vp.GetPred());
+                predDiscard.Remove(vp.GetPred());
             }
             else if(vp.GetSpecial() != null)
             {
                 predDeck.Add(vp.GetSpecial());
+                predDiscard.Remove(vp.GetSpecial());
             }
             
             Destroy(spot.GetCard());

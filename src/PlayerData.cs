@@ -11,7 +11,6 @@ public class PlayerData
 
     public Pred favoritePred;
     public int stageGoal;
-    public int previousStageGoal;
     public bool alreadyFailedOnce;
     public int cardsRemoved;
     public int MAX_STAGE = 10;

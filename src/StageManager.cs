@@ -52,11 +52,9 @@ public class StageManager : MonoBehaviour{
             case 3: goal = 500; break;
             case 4: goal = 1000; break;
             case 5: goal = 2000; break;
-            default: goal = PlayerData.instance.previousStageGoal*2; break;
+            // Counted from the stage, so a retry of the same stage has the same goal.
+            default: goal = 2000 << (stage - 5); break;
         }
-        // The unmodified goal is stored so the doubling never compounds the favourite-pred
-        // modifier.
-        PlayerData.instance.previousStageGoal = goal;
 
         goal = PlayerData.instance.GoalModifiedByFavoritePred(goal);
 

@@ -67,6 +67,9 @@ public class FlowTests : TestBase
         {
             Assert.Equal("Goal: " + goal, Text("Goal"));
             Assert.Equal(goal, Data.stageGoal);
+            SceneManager.LoadScene("StageSelection");
+            Run("wait 0");
+            Assert.Equal("Goal: " + goal, Text("Goal"));
             Data.IncreaseStage();
             SceneManager.LoadScene("StageSelection");
             Run("wait 0");

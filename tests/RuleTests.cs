@@ -99,6 +99,16 @@ public class RuleTests : TestBase
         if (mode != Modes.Quickplay) Assert.Equal(15, Data.GetDeck().Count);
     }
 
+    [Fact]
+    public void HandRedrawPutsItsCardsBackInThePileOnce()
+    {
+        Quick(1);
+        List<Card> pile = Field<List<Card>>(Deck, "predDeck"), discard = Field<List<Card>>(Deck, "predDiscard");
+        List<Card> cards = pile.Concat(discard).OrderBy(c => c.name).ToList();
+        Run("click RedrawHand");
+        Assert.Equal(cards, pile.Concat(discard).OrderBy(c => c.name));
+    }
+
     [Theory]
     [InlineData(false)]
     [InlineData(true)]

@@ -114,10 +114,12 @@ public static class Scenes
     /// <summary>
     /// A card that only shows a card: it never takes input.
     /// </summary>
-    static VisualPred DisplayCard(string name, GameObject parent, float x, float y)
+    static VisualPred DisplayCard(string name, GameObject parent, float x, float y) => DisplayCard(predPrefab, name, parent, x, y);
+
+    static T DisplayCard<T>(T prefab, string name, GameObject parent, float x, float y) where T : MonoBehaviour
     {
-        VisualPred card = Object.Instantiate(predPrefab);
-        card.displayOnly = true;
+        T card = Object.Instantiate(prefab);
+        Set(card, "displayOnly", true);
         card.name = name;
         card.transform.SetParent(parent.transform, false);
         card.transform.localPosition = new Vector3(x, y);
@@ -205,6 +207,9 @@ public static class Scenes
         Button("Quickplay", menu, mainMenu, "Quickplay", "Quickplay");
         Button("Campaign", menu, mainMenu, "Campaign", "Campaign");
         Button("Infinite", menu, mainMenu, "Infinite", "Infinite");
+        CardDisplay display = Obj("CardDisplay", menu, 0, -6).AddComponent<CardDisplay>();
+        display.pred = Set(DisplayCard("DisplayPred", display.gameObject, -3, 0), "pred", Resources.Load<Pred>("Preds/Wolf"));
+        display.prey = Set(DisplayCard(preyPrefab, "DisplayPrey", display.gameObject, 3, 0), "prey", Resources.Load<Prey>("Prey/Mouse"));
     }
 
     static void BuildBoosterHub()

@@ -178,19 +178,13 @@ public class StageTests : TestBase
     [Fact]
     public void DisplayPartsFillTheirCards()
     {
+        Start(1);
+        Assert.Equal("Wolf", TextOf(Find("DisplayPred"), "cardName"));
+        Assert.Equal("HP 2/2", TextOf(Find("DisplayPrey"), "hp"));
         Quick(1, "LuckyCharm");
         Assert.Equal("One more try after a lost stage", TextOf(Find("Lucky Charm"), "Description"));
         Assert.Null(Find("Double Pack"));
         VisualPred pred = Object.Instantiate(Card("Hand0"));
-        VisualPrey prey = Object.Instantiate(Find("Table0").GetComponent<VisualPrey>());
-        Child(pred.gameObject, "cardName").GetComponent<TMPro.TextMeshProUGUI>().text = "";
-        Child(prey.gameObject, "cardName").GetComponent<TMPro.TextMeshProUGUI>().text = "";
-        CardDisplay display = new GameObject("Display").AddComponent<CardDisplay>();
-        display.pred = pred;
-        display.prey = prey;
-        Run("wait 0");
-        Assert.Equal("Bear", TextOf(pred.gameObject, "cardName"));
-        Assert.Equal(prey.GetPrey().cardName, TextOf(prey.gameObject, "cardName"));
         VisualBooster booster = new GameObject("Booster").AddComponent<VisualBooster>();
         booster.GetType().GetField("card", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(booster, pred);
         booster.SetBooster(Load<Special>("Special/ShrinkRay"));

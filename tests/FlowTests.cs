@@ -9,8 +9,8 @@ public class FlowTests : TestBase
 {
     [Theory]
     [InlineData("Quickplay", "MainScene", Modes.Quickplay, 1, "Bear")]
-    [InlineData("Campaign", "BoosterHub", Modes.Campaign, 2, "Crocodile")]
-    [InlineData("Infinite", "BoosterHub", Modes.Infinite, 5, "none")]
+    [InlineData("Campaign", "BoosterHub", Modes.Campaign, 3, "Crocodile")]
+    [InlineData("Infinite", "BoosterHub", Modes.Infinite, 11, "none")]
     public void MenuStartsTheModeWithTheFavorite(string button, string scene, Modes mode, int clicks, string favorite)
     {
         Start(1, Enumerable.Repeat("click Favorite", clicks).ToArray());
@@ -87,19 +87,19 @@ public class FlowTests : TestBase
         Campaign(120);
         Assert.Equal("120", Text("Tickets"));
         Run("click Shop");
-        Assert.Equal(4, Find("ShopItems").transform.childCount);
+        Assert.Equal(6, Find("ShopItems").transform.childCount);
         Run("click #" + Child(ShopItem("Double Pack"), "Buy").GetInstanceID());
         Assert.Equal("30", Text("Tickets"));
         Assert.True(Data.ContainsItem(Load<ItemData>("Items/DoublePack")));
         Assert.Null(ShopItem("Double Pack"));
-        Child(ShopItem("Lucky Charm"), "Buy").GetComponent<UnityEngine.UI.Button>().Press();
+        Child(ShopItem("Sharp Fangs"), "Buy").GetComponent<UnityEngine.UI.Button>().Press();
         Assert.Equal("Not enough tickets!", Text("Warning"));
         Run("wait 0");
         Assert.Equal("", Text("Warning"));
-        Assert.NotNull(ShopItem("Lucky Charm"));
+        Assert.NotNull(ShopItem("Sharp Fangs"));
         Run("click Refresh");
         Assert.Equal(10, Data.GetTickets());
-        Assert.Equal(3, Find("ShopItems").transform.childCount);
+        Assert.Equal(6, Find("ShopItems").transform.childCount);
         Assert.Null(ShopItem("Double Pack"));
         Press("Refresh");
         Assert.Equal("Not enough tickets!", Text("Warning"));

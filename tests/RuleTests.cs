@@ -83,6 +83,19 @@ public class RuleTests : TestBase
         Assert.Equal(text, TextOf(shown, field));
     }
 
+    [Fact]
+    public void TheDealCarriesEveryRuleAndTheShopEveryEffect()
+    {
+        Quick(0);
+        List<Card> cards = new[] { "predDeck", "predDiscard", "preyDeck", "preyDiscard" }.SelectMany(pile => Field<List<Card>>(Deck, pile)).ToList();
+        List<Pred> preds = cards.OfType<Pred>().Append(PlayManager.instance.werewolf).ToList();
+        Assert.Empty(Enum.GetValues<PredRules>().Except(preds.SelectMany(p => p.rules.Concat(p.level2.rules).Concat(p.level3.rules))));
+        Assert.All(preds, p => Assert.True(p.level2.additionalCapacity > 0 && p.level2.additionalDigestion > 0 && p.level3.additionalCapacity > 0 && p.level3.additionalDigestion > 0));
+        Assert.Empty(Enum.GetValues<PreyRules>().Except(cards.OfType<Prey>().SelectMany(p => p.rules)));
+        Assert.Empty(Enum.GetValues<SpecialRules>().Except(cards.OfType<Special>().SelectMany(s => s.rules)));
+        Assert.Empty(Enum.GetValues<EffectType>().Except(Resources.LoadAll<ItemData>("Items").Select(i => i.effectType)));
+    }
+
     [Theory]
     [InlineData(Modes.Quickplay, false, 99)]
     [InlineData(Modes.Campaign, false, 10)]

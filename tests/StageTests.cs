@@ -13,11 +13,11 @@ public class StageTests : TestBase
     [InlineData(true)]
     public void DealFillsHandAndTableFavoriteFirst(bool fanClub)
     {
-        Quick(4, fanClub ? new[] { "FanClub" } : new string[0]);
+        Quick(10, fanClub ? new[] { "FanClub" } : new string[0]);
         int favorites = fanClub ? 2 : 1;
         Assert.All(Enumerable.Range(0, 5), i => Assert.True(Card("Hand" + i) && Find("Table" + i).GetComponent<VisualPrey>()));
         Assert.All(Enumerable.Range(0, favorites), i => Assert.Equal("Wolf", Card("Hand" + i).GetPred().name));
-        Assert.Equal("Cards left: " + (22 + favorites), Text("cardsLeft"));
+        Assert.Equal("Cards left: " + (61 + favorites), Text("cardsLeft"));
     }
 
     [Fact]
@@ -43,7 +43,7 @@ public class StageTests : TestBase
     [Fact]
     public void FeedingFitsThePredOrThePreyGoesBack()
     {
-        Quick(3);
+        Quick(9);
         Run("drag Hand0 Seat0");
         VisualPrey deer = Table(0, "Deer"), mouse = Table(1, "Mouse");
         Run("drag Table1 Seat0");

@@ -24,9 +24,10 @@ public class DeckInspector : MonoBehaviour
     {
         cards = PlayerData.instance.GetDeck();
         // Same paging rule as the card inspector: 17 cards gives pages 0 to 2. currentSegment is
-        // not reset here, so a reopened view stays on its last page.
+        // not reset here, so a reopened view stays on its last page, or on the last page left.
         float total = cards.Count / (float)CARDS_PER_SEGMENT;
         maxSegments = Mathf.CeilToInt(total)-1;
+        if (currentSegment > maxSegments) currentSegment = Mathf.Max(maxSegments, 0);
         RefreshButtons();
         RefreshCards();
     }
@@ -69,7 +70,7 @@ public class DeckInspector : MonoBehaviour
 
     void RefreshButtons()
     {
-        nextArrow.SetActive(currentSegment != maxSegments);
+        nextArrow.SetActive(currentSegment < maxSegments);
         prevArrow.SetActive(currentSegment != 0);
     }
 

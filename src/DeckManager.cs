@@ -508,15 +508,16 @@ public class DeckManager : MonoBehaviour
 
     /// <summary>
     /// Turns prey into the shared food card and makes it draggable; picks distinct spots the same
-    /// way as ScareRandomPrey.
+    /// way as ScareRandomPrey, but only among the spots that hold a prey.
     /// </summary>
     public void TFRandomPrey(int amount)
     {
-        int spotsAmount = tableSpots.Count;
+        List<CardSpot> filledSpots = tableSpots.FindAll(spot => !spot.IsThisSpotEmpty());
+        int spotsAmount = filledSpots.Count;
         Prey food = PlayManager.instance.foodCard;
         if (amount >= spotsAmount)
         {
-            foreach (var spot in tableSpots)
+            foreach (var spot in filledSpots)
             {
                 VisualPrey prey = spot.GetCard().GetComponent<VisualPrey>();
                 prey.SetCard(food);
@@ -525,7 +526,7 @@ public class DeckManager : MonoBehaviour
         }
         else
         {
-            List<CardSpot> tableSpots2 = new List<CardSpot>(tableSpots);
+            List<CardSpot> tableSpots2 = new List<CardSpot>(filledSpots);
             for (int i = 0; i < amount; i++)
             {
                 int randomInt = Random.Range(0, tableSpots2.Count);

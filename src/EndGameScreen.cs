@@ -82,8 +82,9 @@ public class EndGameScreen : MonoBehaviour
             goalText.text = "Goal: " + data.stageGoal.ToString();
             goalText.color = victory ? Color.green : Color.red;
             // The stage has already gone up after a win, so 1 is subtracted to show the stage just
-            // played.
-            gameMode.text = data.Mode == Modes.Infinite? $"Reached Stage {data.GetStage()-1}!" : $"{data.GetStage()-1}/{data.MAX_STAGE}"; 
+            // played; after a loss it is still the stage played.
+            int playedStage = victory ? data.GetStage()-1 : data.GetStage();
+            gameMode.text = data.Mode == Modes.Infinite? $"Reached Stage {playedStage}!" : $"{playedStage}/{data.MAX_STAGE}"; 
             // Infinite mode uses a cap large enough that it never ends by stage count.
             bool nextStage = data.GetStage() <= GetMaxStage() && !gg;
             if (nextStage && !firstTime)

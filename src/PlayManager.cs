@@ -397,7 +397,7 @@ public class PlayManager : MonoBehaviour
     }
 
     /// <summary>
-    /// DeckManager.TFRandomPrey reads the card of the spot it picks, so it waits for a full table.
+    /// The table fills over time, so the transform waits for a full table and picks from all of it.
     /// </summary>
     IEnumerator TransformPreyWhenTableIsFull()
     {

@@ -501,8 +501,8 @@ public class VisualPred : MonoBehaviour
         {
             if (prey.GetRule(PreyRules.Indigestion25))
             {
-                int chance = UnityEngine.Random.Range(0, 101);
-                if (chance <= 25)
+                int chance = UnityEngine.Random.Range(0, 100);
+                if (chance < 25)
                 {
                     hasIndigestion = true;
                     break;

@@ -138,9 +138,9 @@ public class FlowTests : TestBase
     [Theory]
     [InlineData(Modes.Campaign, 100, false, false, "Continue", 150, "1/10")]
     [InlineData(Modes.Infinite, 100, false, false, "Continue", 150, "Reached Stage 1!")]
-    [InlineData(Modes.Campaign, 99, false, false, "Restart", 0, "0/10")]
-    [InlineData(Modes.Campaign, 99, true, false, "Continue", 0, "0/10")]
-    [InlineData(Modes.Campaign, 99, true, true, "Restart", 0, "0/10")]
+    [InlineData(Modes.Campaign, 99, false, false, "Restart", 0, "1/10")]
+    [InlineData(Modes.Campaign, 99, true, false, "Continue", 0, "1/10")]
+    [InlineData(Modes.Infinite, 99, true, true, "Restart", 0, "Reached Stage 1!")]
     [InlineData(Modes.Quickplay, 99, false, false, "Restart", 0, "Gamemode: Quickplay")]
     public void EndScreenAfterTheLastTurn(Modes mode, int points, bool charm, bool failedBefore, string button, int tickets, string modeText)
     {

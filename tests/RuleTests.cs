@@ -122,6 +122,19 @@ public class RuleTests : TestBase
         Assert.Equal(cards, pile.Concat(discard).OrderBy(c => c.name));
     }
 
+    [Fact]
+    public void TransformTurnsOnlyTheTablePreyIntoFood()
+    {
+        Quick(0);
+        List<CardSpot> spots = Field<List<CardSpot>>(Deck, "tableSpots");
+        for (int i = 3; i < spots.Count; i++) Deck.RemovePreyFromSpot(spots[i]);
+        Deck.TFRandomPrey(2);
+        Assert.Equal(2, Deck.GetPreyInTable().Count(p => p.GetPrey() == PlayManager.instance.foodCard));
+        Deck.TFRandomPrey(99);
+        Assert.All(Deck.GetPreyInTable(), p => Assert.Equal(PlayManager.instance.foodCard, p.GetPrey()));
+        Assert.Equal(3, Deck.GetPreyInTable().Count);
+    }
+
     [Theory]
     [InlineData(false)]
     [InlineData(true)]

@@ -56,6 +56,7 @@ namespace UnityEngine
     public static class Mathf
     {
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+        public static int Max(int a, int b) => Math.Max(a, b);
         public static float Clamp01(float value) => value < 0 ? 0 : value > 1 ? 1 : value;
         public static float SmoothStep(float from, float to, float t)
         {

@@ -87,8 +87,7 @@ public class BoosterHub : MonoBehaviour
 
         for (int i = 0; i < 3; i++)
         {
-            Booster booster;
-            booster = default(Booster);
+            Booster booster = default(Booster);
             booster.cards = new List<Card>();
 
             // 40% of boosters mix preds and specials; the rest are all preds or all specials.
@@ -135,13 +134,13 @@ public class BoosterHub : MonoBehaviour
             {
                 // Values 0, 1 or 2; 0 goes to the default branch. Drawn before the pred/special
                 // roll so both sides share it.
-                int generator2 = Random.Range(0, 3);
+                int packKind = Random.Range(0, 3);
 
                 // Of the non-mixed boosters, 60% are all preds, i.e. 36% of all boosters.
                 if (Random.Range(0, 100) < 60)
                 {
                     //Preds
-                    switch (generator2)
+                    switch (packKind)
                     {
                         case 1:
 
@@ -180,7 +179,7 @@ public class BoosterHub : MonoBehaviour
                 {
 
 
-                    switch (generator2)
+                    switch (packKind)
                     {
                         case 1:
                             Special rSpecial = GetRandomSpecial(tempSpecial);
@@ -236,26 +235,25 @@ public class BoosterHub : MonoBehaviour
         }
 
         int index = Random.Range(0, amount);
-        Special pred = allCards[index];
-        allCards.Remove(pred);
-        return pred;
+        Special special = allCards[index];
+        allCards.Remove(special);
+        return special;
     }
 
     /// <summary>
-    /// Same as GetRandomSpecial for preds. The parameter hides the allPreds field, so only the
-    /// caller's copy is shrunk.
+    /// Same as GetRandomSpecial for preds: only the list passed in, the caller's copy, shrinks.
     /// </summary>
-    Pred GetRandomPred(List<Pred> allPreds)
+    Pred GetRandomPred(List<Pred> preds)
     {
-        int amount = allPreds.Count;
+        int amount = preds.Count;
         if (amount <= 0)
         {
             return emergencyPred;
         }
 
         int index = Random.Range(0, amount);
-        Pred pred = allPreds[index];
-        allPreds.Remove(pred);
+        Pred pred = preds[index];
+        preds.Remove(pred);
         return pred;
     }
 
@@ -282,16 +280,16 @@ public class BoosterHub : MonoBehaviour
     Special GetCompatibleSpecial(Rarity rarity, List<Special> specials)
     {
 
-        List<Special> filteredPreds = specials.Where(x => x.rarity == rarity).ToList();
-        int amount = filteredPreds.Count;
+        List<Special> filteredSpecials = specials.Where(x => x.rarity == rarity).ToList();
+        int amount = filteredSpecials.Count;
         if (amount <  1)
         {
             print("NOT ENOUGH CARDS");
             return emergencySpecial;
         }
-        Special pred = filteredPreds[Random.Range(0, amount)];
-        specials.Remove(pred);
-        return pred;
+        Special special = filteredSpecials[Random.Range(0, amount)];
+        specials.Remove(special);
+        return special;
     }
 
 

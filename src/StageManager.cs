@@ -101,27 +101,27 @@ public class StageManager : MonoBehaviour{
 
         _currentShopItems = new List<ShopItem>();
 
-        var l = Resources.LoadAll<ItemData>("Items").ToList();
-        var l2 = PlayerData.instance.GetInventory();
+        var pool = Resources.LoadAll<ItemData>("Items").ToList();
+        var inventory = PlayerData.instance.GetInventory();
         // Owned items are taken out so the shop never offers something already held.
-        if(l2 != null) foreach(var i in l2) l.Remove(i); // Remove items in inventory.
-        var li = new List<ItemData>();
+        if(inventory != null) foreach(var owned in inventory) pool.Remove(owned); // Remove items in inventory.
+        var offered = new List<ItemData>();
 
         // Up to six distinct items, fewer when the pool is smaller; an empty pool shows nothing.
-        var n = 6; if(l.Count < n) n = l.Count;
-        for(int i=0; i<n; i++){
-            var index = Random.Range(0, l.Count);
-            var item = l[index];
+        var amount = 6; if(pool.Count < amount) amount = pool.Count;
+        for(int i=0; i<amount; i++){
+            var index = Random.Range(0, pool.Count);
+            var item = pool[index];
             // Drawn items leave the pool, so one shop never shows a duplicate.
-            l.Remove(item);
-            li.Add(item);
+            pool.Remove(item);
+            offered.Add(item);
         }
 
-        foreach(var item in li){
-            var instance = Instantiate(shopItemPrefab);
-            instance.SetItemData(item);
-            instance.transform.SetParent(shopItemContainer.transform, false);
-            _currentShopItems.Add(instance);
+        foreach(var item in offered){
+            var shopItem = Instantiate(shopItemPrefab);
+            shopItem.SetItemData(item);
+            shopItem.transform.SetParent(shopItemContainer.transform, false);
+            _currentShopItems.Add(shopItem);
         }
 
     }

@@ -46,7 +46,7 @@ public class EndGameScreen : MonoBehaviour
             // Reaching the goal exactly counts as a win, and a win moves the stage forward before
             // the text below reads it.
             victory = amountOfPoints >= data.stageGoal;
-            bool gg = false;
+            bool gameOver = false;
             bool firstTime = false;
             if (victory)
             {
@@ -67,14 +67,14 @@ public class EndGameScreen : MonoBehaviour
                     {
                         victoryText.text = "Game Over";
                         victoryText.color = Color.red;
-                        gg = true;
+                        gameOver = true;
                     }
                 }
                 else
                 {
                     victoryText.text = "Game Over";
                     victoryText.color = Color.red;
-                    gg = true;
+                    gameOver = true;
                 }
                 
             }
@@ -86,7 +86,7 @@ public class EndGameScreen : MonoBehaviour
             int playedStage = victory ? data.GetStage()-1 : data.GetStage();
             gameMode.text = data.Mode == Modes.Infinite? $"Reached Stage {playedStage}!" : $"{playedStage}/{data.MAX_STAGE}"; 
             // Infinite mode uses a cap large enough that it never ends by stage count.
-            bool nextStage = data.GetStage() <= GetMaxStage() && !gg;
+            bool nextStage = data.GetStage() <= GetMaxStage() && !gameOver;
             if (nextStage && !firstTime)
             {
                 GainTickets();

@@ -61,23 +61,19 @@ public class CardInspector : MonoBehaviour
 
         if (card.visualPred) 
         {
-            Transform position;
-
             int noOfPrey = card.visualPred.NumberOfPreyInside();
             if (noOfPrey > 0) 
             {
                 storedPred = card.visualPred.GetPred();
                 CreateAllPreyInside(card.visualPred.GetPreyInside());
-                Pred p = card.visualPred.GetPred();
-                internalImage.sprite = p.internalImage;
-                internalImage.color = p.internalColor;
-                SoundManager.instance.PlayInternalNoises(p.internalsounds);
+                internalImage.sprite = storedPred.internalImage;
+                internalImage.color = storedPred.internalColor;
+                SoundManager.instance.PlayInternalNoises(storedPred.internalsounds);
                 amountOfPreyText.text = string.Format("Total Prey Inside: {0}", noOfPrey);
                 internalImage.gameObject.SetActive(true);
             }
             else 
             {
-                position = centerPosition;
                 internalImage.gameObject.SetActive(false);
                 prevButton.SetActive(false);
                 nextButton.SetActive(false);
@@ -88,7 +84,7 @@ public class CardInspector : MonoBehaviour
                 newCard.GetComponent<InspectorComponent>().ChangeSpriteLayers();
                 newCard.GetComponent<Drag>().dragEnabled = false;
                 newCard.transform.localScale = newScale*1.5f;
-                newCard.transform.position = position.position;
+                newCard.transform.position = centerPosition.position;
                 cards.Add(newCard.gameObject);
             }
 

@@ -13,11 +13,10 @@ public class SealedBooster : MonoBehaviour
     /// kept, so extra cards are opened but not shown.
     /// </summary>
     public void SetBooster(Booster booster){
-        var l = booster.cards;
-        card1.SetCard(l[0]);
-        card2.SetCard(l[1]);
-        card3.SetCard(l[2]);
-        boosterCards = l;
+        card1.SetCard(booster.cards[0]);
+        card2.SetCard(booster.cards[1]);
+        card3.SetCard(booster.cards[2]);
+        boosterCards = booster.cards;
 
         packName.text = booster.boosterName;
     }

@@ -56,8 +56,7 @@ public class SpecialEffects
                 break;
             // Two points per prey inside, e.g. 3 prey give 6 points.
             case SpecialRules.Rub:
-                var n = target.NumberOfPreyInside();
-                PlayManager.instance.GainPoints(n * 2);
+                PlayManager.instance.GainPoints(target.NumberOfPreyInside() * 2);
                 break;
             // Digestion with power 0, then the same removal check as InstaDigestion.
             case SpecialRules.Massage:

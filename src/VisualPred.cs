@@ -253,7 +253,7 @@ public class VisualPred : MonoBehaviour
         int capacity = GetCapacity();
 
         this.capacity.text = sizeOfPrey + "/" + capacity;
-        float percentage = (float)sizeOfPrey / (float)capacity;
+        float percentage = (float)sizeOfPrey / capacity;
         this.capacityImage.fillAmount = percentage;
         // The full sprite shows whenever any prey is inside, and the default sprite shows when it
         // is empty.

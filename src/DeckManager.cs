@@ -49,10 +49,8 @@ public class DeckManager : MonoBehaviour
             preyDeck = CreateDeckPerRarity("Prey");
             preyDeck = ShuffleCards(preyDeck);
             predDeck = CreateDeckPerRarity("Preds");
-            List<Card> specialCards = CreateDeckPerRarity("Special");
-            predDeck.AddRange(specialCards);
-            List<Card> predCards2 = CreateDeckPerRarity("Preds");
-            predDeck.AddRange(predCards2);
+            predDeck.AddRange(CreateDeckPerRarity("Special"));
+            predDeck.AddRange(CreateDeckPerRarity("Preds"));
             predDeck = ShuffleCards(predDeck);
         }
         else
@@ -490,16 +488,16 @@ public class DeckManager : MonoBehaviour
         else
         {
             // Works on a copy so picked spots can be removed and never chosen twice.
-            List<CardSpot> tableSpots2 = new List<CardSpot>(tableSpots);
+            List<CardSpot> spotsLeft = new List<CardSpot>(tableSpots);
             for(int i = 0; i < amount; i++)
             {
-                int randomInt = Random.Range(0, tableSpots2.Count);
+                int randomInt = Random.Range(0, spotsLeft.Count);
 
-                CardSpot cardSpot = tableSpots2[randomInt];
+                CardSpot cardSpot = spotsLeft[randomInt];
 
                 RemovePreyFromSpot(cardSpot);
 
-                tableSpots2.Remove(cardSpot);
+                spotsLeft.Remove(cardSpot);
 
             }
         }
@@ -526,18 +524,18 @@ public class DeckManager : MonoBehaviour
         }
         else
         {
-            List<CardSpot> tableSpots2 = new List<CardSpot>(filledSpots);
+            List<CardSpot> spotsLeft = new List<CardSpot>(filledSpots);
             for (int i = 0; i < amount; i++)
             {
-                int randomInt = Random.Range(0, tableSpots2.Count);
+                int randomInt = Random.Range(0, spotsLeft.Count);
 
-                CardSpot cardSpot = tableSpots2[randomInt];
+                CardSpot cardSpot = spotsLeft[randomInt];
 
                 VisualPrey prey = cardSpot.GetCard().GetComponent<VisualPrey>();
                 print("Transforming " + prey.GetPrey().cardName);
                 prey.SetCard(food);
                 prey.ForceDragEnabled();
-                tableSpots2.Remove(cardSpot);
+                spotsLeft.Remove(cardSpot);
             }
 
         }

@@ -333,12 +333,12 @@ public class VisualPred : MonoBehaviour
 
     int GetSizeOfPrey()
     {
-        int i = 0;
+        int total = 0;
         foreach (VisualPrey prey in preyInside)
         {
-            i += prey.GetCurrentSize();
+            total += prey.GetCurrentSize();
         }
-        return i;
+        return total;
     }
 
     public void OnHooverPred(bool isHoovering, int size = 0)
@@ -1043,8 +1043,8 @@ public class VisualPred : MonoBehaviour
         {
             return;
         }
-        VisualPred pred = PlayManager.instance.GetNearestSeatedPred(transform.position);
-        if (pred == null)
+        VisualPred nearestPred = PlayManager.instance.GetNearestSeatedPred(transform.position);
+        if (nearestPred == null)
         {
             if (this.closestPred != null)
             {
@@ -1053,7 +1053,7 @@ public class VisualPred : MonoBehaviour
             this.closestPred = null;
             return;
         }
-        if (pred == this.closestPred)
+        if (nearestPred == this.closestPred)
         {
             return;
         }
@@ -1063,9 +1063,9 @@ public class VisualPred : MonoBehaviour
         }
         // Only a card made from the same Pred asset as a seated pred below level 3 can level it
         // up.
-        if (this.pred == pred.pred && pred.currentLevel < 3)
+        if (this.pred == nearestPred.pred && nearestPred.currentLevel < 3)
         {
-            this.closestPred = pred;
+            this.closestPred = nearestPred;
             this.closestPred.Glow(true);
         }
         else

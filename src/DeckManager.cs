@@ -524,18 +524,17 @@ public class DeckManager : MonoBehaviour
         }
         else
         {
-            List<CardSpot> spotsLeft = new List<CardSpot>(filledSpots);
             for (int i = 0; i < amount; i++)
             {
-                int randomInt = Random.Range(0, spotsLeft.Count);
+                int randomInt = Random.Range(0, filledSpots.Count);
 
-                CardSpot cardSpot = spotsLeft[randomInt];
+                CardSpot cardSpot = filledSpots[randomInt];
 
                 VisualPrey prey = cardSpot.GetCard().GetComponent<VisualPrey>();
                 print("Transforming " + prey.GetPrey().cardName);
                 prey.SetCard(food);
                 prey.ForceDragEnabled();
-                spotsLeft.Remove(cardSpot);
+                filledSpots.Remove(cardSpot);
             }
 
         }
